@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class GuiScaler : MonoBehaviour
+{
+
+    void Awake()
+    {
+
+        if (guiTexture) // it's a gui texture
+        {
+            Rect aRect = guiTexture.pixelInset;
+            Rect newRect =  MenuRenderer.newRectScaled(aRect);
+            guiTexture.pixelInset = newRect;
+        }
+        if (guiText)
+        {
+            Vector2 aVector2 = MenuRenderer.newVector2Scaled(guiText.pixelOffset.x, guiText.pixelOffset.y);
+            if (MenuRenderer.screenAspectIsMuchWiderThan3by2())
+            {
+                aVector2 = MenuRenderer.newVector2Scaled(guiText.pixelOffset.x, guiText.pixelOffset.y - (200));
+            }
+            else if (MenuRenderer.screenAspectIsNear3by2())
+            {
+                aVector2 = MenuRenderer.newVector2Scaled(guiText.pixelOffset.x, guiText.pixelOffset.y - (90));
+            }
+
+            guiText.pixelOffset = aVector2;
+                
+            guiText.fontSize = MenuRenderer.getInstance().calculateFontSize(guiText.fontSize);
+
+        }
+    }
+
+}

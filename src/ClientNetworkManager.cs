@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ClientNetworkManager : MonoBehaviour {
+    public Transform playerSpawnTransform;
+    public GameObject playerRocketPrefab;
+
+    
+    private void OnConnectedToServer(){
+        networkView.RPC("requestSpawn", RPCMode.Server, Network.player);
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BulletGizmo : MonoBehaviour
+{
+    private void OnDrawGizmos()
+    {
+        Gizmos.DrawIcon(transform.position, "ProjectileSpawn.tif", true);
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class AndroidSpecificsLoader : MonoBehaviour
+{
+
+	
+	void Awake () {
+		Application.LoadLevelAdditive("AndroidAdditionsToTrackCommon");
+	}
+}
