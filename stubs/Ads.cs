@@ -1,0 +1,117 @@
+// Stand-in for Google Mobile Ads (GoogleMobileAds.Api): ads load at once without network; live banners are described on the text screen.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace GoogleMobileAds.Api
+{
+    public enum AdPosition { Top, Bottom, TopLeft, TopRight, BottomLeft, BottomRight, Center }
+
+    public class AdSize
+    {
+        public static readonly AdSize Banner = new AdSize();
+    }
+
+    public class AdRequest
+    {
+        public class Builder
+        {
+            public AdRequest Build()
+            {
+                return new AdRequest();
+            }
+        }
+    }
+
+    public class AdFailedToLoadEventArgs : EventArgs
+    {
+        public string Message { get; set; }
+    }
+
+    public class BannerView
+    {
+        static readonly List<BannerView> live = new List<BannerView>();
+
+        readonly AdPosition position;
+        bool loaded;
+        bool visible = true;
+
+        public event EventHandler<EventArgs> AdLoaded;
+
+        public BannerView(string adUnitId, AdSize size, AdPosition position)
+        {
+            this.position = position;
+            live.Add(this);
+        }
+
+        public void LoadAd(AdRequest request)
+        {
+            loaded = true;
+            if (AdLoaded != null)
+                AdLoaded(this, EventArgs.Empty);
+        }
+
+        public void Show()
+        {
+            visible = true;
+        }
+
+        public void Hide()
+        {
+            visible = false;
+        }
+
+        public void Destroy()
+        {
+            live.Remove(this);
+        }
+
+        internal static string describeForScreen()
+        {
+            return string.Join("\n", live.Select(b => "banner ad: " + (b.loaded && b.visible ? "shown" : "hidden") + " (" + b.position + ")"));
+        }
+
+        internal static void reset()
+        {
+            live.Clear();
+        }
+    }
+
+    public class InterstitialAd
+    {
+        bool loaded;
+
+        public event EventHandler<EventArgs> AdClosed;
+        public event EventHandler<AdFailedToLoadEventArgs> AdFailedToLoad;
+
+        public InterstitialAd(string adUnitId)
+        {
+        }
+
+        public void LoadAd(AdRequest request)
+        {
+            loaded = true;
+        }
+
+        public bool IsLoaded()
+        {
+            return loaded;
+        }
+
+        public void Show()
+        {
+            if (!loaded)
+                return;
+            loaded = false;
+            Debug.Log("interstitial ad: shown");
+            if (AdClosed != null)
+                AdClosed(this, EventArgs.Empty);
+        }
+
+        public void Destroy()
+        {
+            loaded = false;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+// Stand-in for the Unity engine (UnityEngine): GUI. Placeholder, being written.
+namespace UnityEngine
+{
+    public class GUITexture : Behaviour { }
+    public class GUIText : Behaviour { }
+}
