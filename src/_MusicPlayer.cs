@@ -30,7 +30,7 @@ public class MusicPlayer : SingletonGameObjectMonoBehaviour<MusicPlayer>
 
 	public static MusicPlayer getInstance()
 	{
-		return SingletonGameObjectMonoBehaviour<MusicPlayer>.instance;
+		return (MusicPlayer)SingletonGameObjectMonoBehaviour<MusicPlayer>.instance;
 	}
 	
 	public void fadeOutMusicQuickly(){

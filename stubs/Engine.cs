@@ -49,7 +49,11 @@ namespace UnityEngine
         // Forgets every scene object and all engine state, keeps the registered scenes, prefabs and resources.
         public static void reset()
         {
-            foreach (GameObject go in GameObject.scene.ToArray()) go.destroyed = true;
+            foreach (GameObject go in GameObject.scene.ToArray())
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             GameObject.scene.Clear();
             pendingLoads.Clear();
             pendingDestroys.Clear();

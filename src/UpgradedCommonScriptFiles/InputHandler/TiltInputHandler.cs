@@ -22,4 +22,9 @@ public class TiltInputHandler : RocketInputHandler
     {
         throw new UnityException("TODO");
     }
+
+    public bool playerWantsToUseNitro()
+    {
+        throw new UnityException("TODO");
+    }
 }

@@ -25,6 +25,11 @@ public class LevelLoader : SingletonGameObjectMonoBehaviour<LevelLoader>
         isLoadingALevel = false;
         loadingLevelAlreadyScheduled = false;
 
+        if (instance == this && (System.Array.IndexOf(GlobalSettings.trackLevelNames, Application.loadedLevelName) >= 0 || Application.loadedLevelName == "Track_TrainingGrounds"))
+        {
+            loadTrackCommonSceneOnTopOfCurrentOne();
+        }
+
         System.GC.Collect();
     }
 

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class LeaderBoardNameMapping
+{
+    public string gameCenterName;
+    public string playServicesName;
+}

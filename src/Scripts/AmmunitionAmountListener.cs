@@ -1,0 +1,3 @@
+public interface AmmunitionAmountListener {
+	void onAmmunitionAmountChanged(int remainingAmmunition);
+}

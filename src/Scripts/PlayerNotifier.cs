@@ -1,0 +1,3 @@
+public interface PlayerNotifier {
+	void notifyPlayer(string message);
+}

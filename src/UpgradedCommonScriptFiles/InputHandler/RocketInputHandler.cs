@@ -1,0 +1,12 @@
+public interface RocketInputHandler
+{
+    float getXAcceleration();
+
+    bool wantsToRotateLeft();
+
+    bool wantsToRotateRight();
+
+    bool playerWantsToMoveForward();
+
+    bool playerWantsToUseNitro();
+}
