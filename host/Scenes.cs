@@ -217,17 +217,7 @@ public static partial class Scenes
 
         add<MenuMoonsTurningSlowly>(obj("Moon", null, 4, 3, 5));
 
-        AndroidLeaderBoardManager android = add<AndroidLeaderBoardManager>(obj("AndroidLeaderBoardManager"));
-        string[] ships = { "beginner", "skilled", "expert" };
-        android.leaderBoardNamesMapping = new LeaderBoardNameMapping[GlobalSettings.trackNames.Length * ships.Length];
-        int m = 0;
-        foreach (string track in GlobalSettings.trackNames)
-            foreach (string ship in ships)
-                android.leaderBoardNamesMapping[m++] = new LeaderBoardNameMapping
-                {
-                    gameCenterName = "cava." + track.ToLower() + "." + ship,
-                    playServicesName = "board_" + track.ToLower() + "_" + ship
-                };
+        androidLeaderBoardManager();
     }
 
     private static GuiToggleDrawer toggle(string name, GameObject parent, MultiResolutionRect at, string texture)

@@ -328,6 +328,7 @@ namespace UnityEngine
         public Transform Find(string path)
         {
             Transform current = this;
+            if (path.Length == 0) return this;
             foreach (string part in path.Split('/'))
             {
                 Transform next = null;

@@ -85,11 +85,12 @@ namespace UnityEngine
         static partial void endFrameInput();
         static partial void renderGui(StringBuilder sb);
 
+        // The build's first scene starts the game as the player does; any other scene is reached by a level load.
         public static void loadFirstScene(string name)
         {
             int index = sceneIndex(name);
             if (index < 0) throw new ArgumentException("no scene " + name);
-            loadNow(index, false);
+            loadNow(index, false, index > 0);
         }
 
         public static void run(int frames)
@@ -107,7 +108,7 @@ namespace UnityEngine
             {
                 KeyValuePair<int, bool> load = pendingLoads[0];
                 pendingLoads.RemoveAt(0);
-                loadNow(load.Key, load.Value);
+                loadNow(load.Key, load.Value, !load.Value);
             }
             forEachBehaviour(b =>
             {
@@ -233,7 +234,7 @@ namespace UnityEngine
             pendingLoads.Add(new KeyValuePair<int, bool>(index, additive));
         }
 
-        private static void loadNow(int index, bool additive)
+        private static void loadNow(int index, bool additive, bool sendLoaded)
         {
             if (!additive)
             {
@@ -249,7 +250,7 @@ namespace UnityEngine
             finally { building = false; }
             foreach (GameObject go in GameObject.scene.GetRange(first, GameObject.scene.Count - first))
                 if (go.transform.parent == null) awakeTree(go);
-            if (!additive) sendToAll("OnLevelWasLoaded", index);
+            if (sendLoaded) forEachBehaviour(b => send(b, "OnLevelWasLoaded", index), true);
         }
 
         internal static void scheduleDestroy(Object obj, float delay)

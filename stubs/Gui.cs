@@ -413,7 +413,7 @@ namespace UnityEngine
             Behaviour b = c as Behaviour;
             if (b != null && !b.enabled) return;
             GUITexture texture = c as GUITexture;
-            if (texture != null)
+            if (texture != null && texture.screenRect.Overlaps(new Rect(0, 0, Screen.width, Screen.height)))
             {
                 // Unity draws a GUITexture at twice its color: alpha 0.5 is fully opaque.
                 float opacity = Math.Min(1f, 2f * texture.color.a);

@@ -198,7 +198,7 @@ public class AIBehavior : MonoBehaviour
         theWorld.collider.Raycast(new Ray(rigidbody.position, rightRightVector), out rightRightHit, 1000.0f);
 
         bool leftHitCollides = leftRightHit.transform != null && leftRightHit.transform.gameObject.CompareTag("World");
-        bool rightHitCollides = rightRightHit.transform.gameObject.CompareTag("World");
+        bool rightHitCollides = rightRightHit.transform != null && rightRightHit.transform.gameObject.CompareTag("World");
 
         if(leftHitCollides && !rightHitCollides)
         {
