@@ -1,6 +1,8 @@
 // The host's race scenes: the tracks, TrackCommon (loaded over a track), the race-ended screen and the cave duel.
 // A track is a column: the finish line low, the two checkpoints stacked above it, so flying straight up from the
 // spawn and falling back through the finish line is a lap.
+using System.Globalization;
+using System.Text;
 using UnityEngine;
 
 public static partial class Scenes
@@ -23,6 +25,7 @@ public static partial class Scenes
         EngineLoop.registerScene("AndroidAdditionsToTrackCommon", () => { singletons(); androidLeaderBoardManager(); });
         EngineLoop.registerScene("RaceEndedScene", raceEndedScene);
         EngineLoop.registerScene("DuelCaveScene", duelCaveScene);
+        EngineLoop.describeScene = describeNetworkRockets;
     }
 
     // A leaderboard mapping for each track and ship.
@@ -44,15 +47,31 @@ public static partial class Scenes
 
     // --- tracks ---
 
-    // The floor ("World", the collider the rocket and the AI steer by); the cave duel adds a ceiling and walls: a
-    // box 80 wide and 30 high.
+    // A track: the floor ("World", the collider the rocket steers by) under a space 200 high. The cave duel: a box 80
+    // wide and 30 high whose inside comes first ("World", the collider the AI and the rocket steer by). Boxes collide;
+    // an inside stands for the level's mesh seen from within, where rays (the phaser's, the AI's) end.
     private static void world(bool cave)
     {
-        wall("World", 0, -5, 400, 10);
-        if (!cave) return;
+        if (!cave)
+        {
+            wall("World", 0, -5, 400, 10);
+            inside("TrackSpace", 100, 400, 200);
+            return;
+        }
+        inside("World", 15, 80, 30);
+        wall("CaveFloor", 0, -5, 400, 10);
         wall("CaveCeiling", 0, 35, 400, 10);
         wall("CaveWallLeft", -45, 15, 10, 30);
         wall("CaveWallRight", 45, 15, 10, 30);
+    }
+
+    private static void inside(string name, float y, float width, float height)
+    {
+        GameObject go = obj(name, null, 0, y, 0);
+        go.tag = "World";
+        CaveInside inside = add<CaveInside>(go);
+        inside.isTrigger = true;
+        inside.size = new Vector3(width, height, 40);
     }
 
     private static void wall(string name, float x, float y, float width, float height)
@@ -322,6 +341,15 @@ public static partial class Scenes
     private static void duelCaveScene()
     {
         singletons();
+        // The game opens the duel from the menu, which has read the player's control settings. Started by name (all
+        // sensitivities still 0), read them as the menu does; a fresh install gets the game's defaults.
+        if (GlobalSettings.tiltSensitivity == 0 && GlobalSettings.joystickSensitivity == 0 && GlobalSettings.buttonsSensitivity == 0)
+        {
+            GlobalSettings.inputMode = PlayerPrefs.HasKey("inputMode") ? PlayerInput.inputModeFromString(PlayerPrefs.GetString("inputMode")) : GlobalSettings.inputModeAfterFreshInstall;
+            GlobalSettings.tiltSensitivity = PlayerPrefs.GetFloat("tiltSensitivity", GlobalSettings.tiltSensitivityAfterFreshInstall);
+            GlobalSettings.joystickSensitivity = PlayerPrefs.GetFloat("joystickSensitivity", GlobalSettings.joystickSensitivityAfterFreshInstall);
+            GlobalSettings.buttonsSensitivity = PlayerPrefs.GetFloat("buttonsSensitivity", GlobalSettings.buttonsSensitivityAfterFreshInstall);
+        }
         followCamera();
         add<OnGuiOptimizer>(obj("OnGuiOptimizer"));
         world(true);
@@ -348,5 +376,51 @@ public static partial class Scenes
         NetworkManagerGui gui = add<NetworkManagerGui>(manager);
         gui.masterServerHostIP = "127.0.0.1";
         gui.AIRocketPrefab = Prefabs.get("AIRocket");
+    }
+
+    // In a network game the screen shows each rocket as this process has it: owner, place, heading and its status.
+    private static void describeNetworkRockets(StringBuilder sb)
+    {
+        if (!Network.isServer && !Network.isClient) return;
+        foreach (GameObject go in GameObject.FindGameObjectsWithTag("Player"))
+        {
+            NetworkedAndShootingPlayerRocketBehaviour r = go.GetComponent<NetworkedAndShootingPlayerRocketBehaviour>();
+            if (r == null) continue;
+            RocketStatus s = r.rocketStatus;
+            sb.Append(string.Format(CultureInfo.InvariantCulture, "rocket of player {0}{1} at ({2:0.0}, {3:0.0}) heading {4:0}",
+                r.getOwnerPlayer(), r.getOwnerPlayer() == Network.player ? " (you)" : "", go.transform.position.x,
+                go.transform.position.y, go.transform.eulerAngles.z));
+            if (s != null) sb.Append(" hp " + s.getHealth().ToString("0.#", CultureInfo.InvariantCulture) + " weapon " + s.getWeaponDescription() + " ammo " + s.getRemainingAmmunition());
+            sb.Append('\n');
+        }
+    }
+}
+
+// A level's mesh collider as seen from within: a box whose faces point inwards, so a ray from inside hits the face it
+// leaves through. A trigger, as the boxes around it do the colliding.
+public class CaveInside : Collider
+{
+    public Vector3 size;
+
+    public override Bounds bounds { get { return new Bounds(transform.position, size); } }
+
+    internal override bool cast(Ray ray, out float distance, out Vector3 normal)
+    {
+        Bounds b = bounds;
+        distance = float.PositiveInfinity;
+        normal = Vector3.zero;
+        if (!b.Contains(ray.origin)) return false;
+        for (int i = 0; i < 3; i++)
+        {
+            float d = Physics.at(ray.direction, i);
+            if (Mathf.Abs(d) < 1e-8f) continue;
+            float t = (Physics.at(d > 0 ? b.max : b.min, i) - Physics.at(ray.origin, i)) / d;
+            if (t < distance)
+            {
+                distance = t;
+                normal = Physics.axis(i, d > 0 ? -1f : 1f);
+            }
+        }
+        return distance < float.PositiveInfinity;
     }
 }

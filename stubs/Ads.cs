@@ -1,4 +1,4 @@
-// Stand-in for Google Mobile Ads (GoogleMobileAds.Api): ads load at once without network; live banners are described on the text screen.
+// Stand-in for Google Mobile Ads (GoogleMobileAds.Api): ads load without network; live banners are described on the text screen.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,7 +26,6 @@ namespace GoogleMobileAds.Api
 
     public class AdFailedToLoadEventArgs : EventArgs
     {
-        public string Message { get; set; }
     }
 
     public class BannerView
@@ -78,9 +77,10 @@ namespace GoogleMobileAds.Api
         }
     }
 
+    // As over a network, a requested interstitial is loaded from the next frame on.
     public class InterstitialAd
     {
-        bool loaded;
+        int loadFrame = -1;
 
         public event EventHandler<EventArgs> AdClosed;
         public event EventHandler<AdFailedToLoadEventArgs> AdFailedToLoad;
@@ -91,19 +91,19 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            loaded = true;
+            loadFrame = Time.frameCount;
         }
 
         public bool IsLoaded()
         {
-            return loaded;
+            return loadFrame >= 0 && Time.frameCount > loadFrame;
         }
 
         public void Show()
         {
-            if (!loaded)
+            if (!IsLoaded())
                 return;
-            loaded = false;
+            loadFrame = -1;
             Debug.Log("interstitial ad: shown");
             if (AdClosed != null)
                 AdClosed(this, EventArgs.Empty);
@@ -111,7 +111,7 @@ namespace GoogleMobileAds.Api
 
         public void Destroy()
         {
-            loaded = false;
+            loadFrame = -1;
         }
     }
 }

@@ -1,7 +1,10 @@
 // Stand-in for the Unity engine (UnityEngine): renderers and materials, audio, particle systems, animators and line
-// renderers, written from how the game calls them.
+// renderers, written from how the game calls them; and the world part of the text screen.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using System.Text;
 
 namespace UnityEngine
 {
@@ -136,8 +139,41 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        private Vector3[] positions = new Vector3[2];
+        [NonSerialized] internal Vector3[] positions = new Vector3[2];
 
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+    }
+
+    public static partial class EngineLoop
+    {
+        // What is drawn in the world: bodies, live particle effects that aren't on a body, and lines.
+        internal static void describeWorld(StringBuilder sb)
+        {
+            List<GameObject> bodies = new List<GameObject>(), effects = new List<GameObject>();
+            StringBuilder lines = new StringBuilder();
+            foreach (GameObject go in GameObject.scene)
+            {
+                if (!go.activeInHierarchy) continue;
+                ParticleSystem particles = go.GetComponent<ParticleSystem>();
+                if (go.GetComponent<Rigidbody>() != null) bodies.Add(go);
+                else if (particles != null && particles.IsAlive()) effects.Add(go);
+                LineRenderer line = go.GetComponent<LineRenderer>();
+                if (line != null && line.enabled)
+                    lines.Append("line ").Append(go.name).Append(' ').Append(line.positions[0]).Append(" -> ").Append(line.positions[1]).Append('\n');
+            }
+            listed(sb, "bodies: ", bodies);
+            listed(sb, "effects: ", effects);
+            sb.Append(lines);
+        }
+
+        // Names in the order they first appear: a lone one with its place, more of a name counted.
+        private static void listed(StringBuilder sb, string title, List<GameObject> objects)
+        {
+            if (objects.Count == 0) return;
+            List<string> names = new List<string>();
+            foreach (IGrouping<string, GameObject> g in objects.GroupBy(o => o.name))
+                names.Add(g.Key + (g.Count() == 1 ? " " + g.First().transform.position : " x" + g.Count()));
+            sb.Append(title).Append(string.Join(", ", names)).Append('\n');
+        }
     }
 }

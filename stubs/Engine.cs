@@ -26,6 +26,8 @@ namespace UnityEngine
 
         public static bool quitRequested { get; internal set; }
         public static IList<string> log { get { return logLines; } }
+        // Lines the host adds to the text screen after the GUI (the rockets of a network duel).
+        public static Action<StringBuilder> describeScene;
 
         public static void registerScene(string name, Action build) { scenes.Add(new KeyValuePair<string, Action>(name, build)); }
 
@@ -356,6 +358,8 @@ namespace UnityEngine
             if (cam != null) sb.Append("  camera ").Append(cam.transform.position);
             sb.Append('\n');
             renderGui(sb);
+            describeWorld(sb);
+            if (describeScene != null) describeScene(sb);
             string banner = GoogleMobileAds.Api.BannerView.describeForScreen();
             if (banner.Length > 0) sb.Append(banner).Append('\n');
             for (; printedLog < logLines.Count; printedLog++) sb.Append("log: ").Append(logLines[printedLog]).Append('\n');

@@ -243,7 +243,11 @@ namespace UnityEngine
 
         internal static string quote(string text) { return "\"" + text.Replace("\n", " / ") + "\""; }
 
-        private static void record(string what, Rect r) { calls.Add("gui " + what + EngineLoop.guiRect(r)); }
+        // What lies wholly off the screen is not seen, so it is not listed.
+        private static void record(string what, Rect r)
+        {
+            if (r.Overlaps(new Rect(0, 0, Screen.width, Screen.height))) calls.Add("gui " + what + EngineLoop.guiRect(r));
+        }
 
         internal static void beginFrame()
         {

@@ -20,7 +20,7 @@ namespace UnityEngine
 
         internal NetworkPlayer(int index) { this.index = index; }
 
-        public string ipAddress { get { return "127.0.0.1"; } }
+        public string ipAddress { get { return Network.ipAddressOf(this); } }
         public static bool operator ==(NetworkPlayer a, NetworkPlayer b) { return a.index == b.index; }
         public static bool operator !=(NetworkPlayer a, NetworkPlayer b) { return a.index != b.index; }
         public override string ToString() { return index.ToString(); }
@@ -121,6 +121,15 @@ namespace UnityEngine
             internal Socket socket;
             internal NetworkPlayer player;
             internal List<byte> inbox = new List<byte>();
+
+            // Messages go out at once; a peer that stops reading is dropped after a while rather than stalling this process.
+            internal Peer(Socket socket, NetworkPlayer player)
+            {
+                this.socket = socket;
+                this.player = player;
+                socket.NoDelay = true;
+                socket.SendTimeout = 5000;
+            }
         }
 
         private class Buffered
@@ -149,7 +158,7 @@ namespace UnityEngine
         {
             try
             {
-                listener = new TcpListener(IPAddress.Loopback, port);
+                listener = new TcpListener(IPAddress.Any, port);
                 listener.Start(connections);
             }
             catch (SocketException e)
@@ -258,6 +267,16 @@ namespace UnityEngine
             return -(int)(hash & 0x3fffffff) - 1;
         }
 
+        internal static string ipAddressOf(NetworkPlayer p)
+        {
+            foreach (Peer peer in peers)
+            {
+                if (peer.player == p) return ((IPEndPoint)peer.socket.RemoteEndPoint).Address.ToString();
+                if (p == player) return ((IPEndPoint)peer.socket.LocalEndPoint).Address.ToString();
+            }
+            return "";
+        }
+
         internal static void queue(string message, params object[] args) { queued.Add(new KeyValuePair<string, object[]>(message, args)); }
 
         // Start of each frame: queued messages, connecting, new clients, incoming messages, state sync.
@@ -269,12 +288,12 @@ namespace UnityEngine
             if (connecting != null && connecting.IsCompleted)
             {
                 if (connecting.IsFaulted) Debug.Log("Failed to connect: " + connecting.Exception.InnerException.Message);
-                else peers.Add(new Peer { socket = connectingClient.Client });
+                else peers.Add(new Peer(connectingClient.Client, new NetworkPlayer(0)));
                 connecting = null;
             }
             while (listener != null && listener.Pending())
             {
-                Peer p = new Peer { socket = listener.AcceptSocket(), player = new NetworkPlayer(nextPlayer++) };
+                Peer p = new Peer(listener.AcceptSocket(), new NetworkPlayer(nextPlayer++));
                 peers.Add(p);
                 BinaryWriter w = message(helloMsg);
                 w.Write(p.player.index);
@@ -301,7 +320,8 @@ namespace UnityEngine
                 int available = p.socket.Available;
                 if (available == 0)
                 {
-                    if (p.socket.Poll(0, SelectMode.SelectRead)) drop(p);
+                    // Readable with nothing to read is a closed connection; data arriving in between is read next frame.
+                    if (p.socket.Poll(0, SelectMode.SelectRead) && p.socket.Available == 0) drop(p);
                     return;
                 }
                 byte[] chunk = new byte[available];
