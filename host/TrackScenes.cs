@@ -91,9 +91,21 @@ public static partial class Scenes
         return behaviour;
     }
 
+    // The game opens a race or the duel from the menu, which has read the player's control settings. Started by name
+    // (all sensitivities still 0), read them as the menu does; a fresh install gets the game's defaults.
+    private static void readControlSettingsIfStartedByName()
+    {
+        if (GlobalSettings.tiltSensitivity != 0 || GlobalSettings.joystickSensitivity != 0 || GlobalSettings.buttonsSensitivity != 0) return;
+        GlobalSettings.inputMode = PlayerPrefs.HasKey("inputMode") ? PlayerInput.inputModeFromString(PlayerPrefs.GetString("inputMode")) : GlobalSettings.inputModeAfterFreshInstall;
+        GlobalSettings.tiltSensitivity = PlayerPrefs.GetFloat("tiltSensitivity", GlobalSettings.tiltSensitivityAfterFreshInstall);
+        GlobalSettings.joystickSensitivity = PlayerPrefs.GetFloat("joystickSensitivity", GlobalSettings.joystickSensitivityAfterFreshInstall);
+        GlobalSettings.buttonsSensitivity = PlayerPrefs.GetFloat("buttonsSensitivity", GlobalSettings.buttonsSensitivityAfterFreshInstall);
+    }
+
     private static void track(string ghostState, float gap, bool teleport)
     {
         singletons();
+        readControlSettingsIfStartedByName();
         // Started by name, with no game mode chosen in the menu: a single player race, as the menu starts it.
         if (!GlobalSettings.isSinglePlayerGame && !GlobalSettings.isServerGame && !GlobalSettings.isClientGame)
             GlobalSettings.isSinglePlayerGame = GlobalSettings.isRacingGame = true;
@@ -341,15 +353,7 @@ public static partial class Scenes
     private static void duelCaveScene()
     {
         singletons();
-        // The game opens the duel from the menu, which has read the player's control settings. Started by name (all
-        // sensitivities still 0), read them as the menu does; a fresh install gets the game's defaults.
-        if (GlobalSettings.tiltSensitivity == 0 && GlobalSettings.joystickSensitivity == 0 && GlobalSettings.buttonsSensitivity == 0)
-        {
-            GlobalSettings.inputMode = PlayerPrefs.HasKey("inputMode") ? PlayerInput.inputModeFromString(PlayerPrefs.GetString("inputMode")) : GlobalSettings.inputModeAfterFreshInstall;
-            GlobalSettings.tiltSensitivity = PlayerPrefs.GetFloat("tiltSensitivity", GlobalSettings.tiltSensitivityAfterFreshInstall);
-            GlobalSettings.joystickSensitivity = PlayerPrefs.GetFloat("joystickSensitivity", GlobalSettings.joystickSensitivityAfterFreshInstall);
-            GlobalSettings.buttonsSensitivity = PlayerPrefs.GetFloat("buttonsSensitivity", GlobalSettings.buttonsSensitivityAfterFreshInstall);
-        }
+        readControlSettingsIfStartedByName();
         followCamera();
         add<OnGuiOptimizer>(obj("OnGuiOptimizer"));
         world(true);

@@ -154,11 +154,12 @@ namespace UnityEngine
         public static NetworkPlayer player { get; private set; }
         internal static bool connected { get { return isServer || isClient; } }
 
+        // The server listens on the address it registers with the master server (whose file is on this machine).
         public static void InitializeServer(int connections, int port, bool useNat)
         {
             try
             {
-                listener = new TcpListener(IPAddress.Any, port);
+                listener = new TcpListener(IPAddress.Parse(MasterServer.ipAddress), port);
                 listener.Start(connections);
             }
             catch (SocketException e)
@@ -227,7 +228,7 @@ namespace UnityEngine
                 foreach (object arg in args) writeArg(w, arg);
                 distribute(bytes(w), null, mode >= RPCMode.OthersBuffered ? new[] { view.viewID } : null);
             }
-            if (all || (isServer && mode == RPCMode.Server)) invoke(view, name, args);
+            if ((connected && all) || (isServer && mode == RPCMode.Server)) invoke(view, name, args);
         }
 
         private static void invoke(NetworkView view, string name, object[] args)

@@ -50,6 +50,11 @@ public abstract class GameTest : IDisposable
         scores.reportShipSpecificTime(track, ship ?? "beginner", time);
     }
 
+    // Three laps on a track: thrust up through the finish line and both checkpoints, fall back through the finish line.
+    protected static readonly string[] threeLaps = {
+        "touch 0 800 400", "run 131", "release 0", "run 139", "touch 0 800 400", "run 155", "release 0", "run 139",
+        "touch 0 800 400", "run 155", "release 0", "run 139", "touch 0 800 400", "run 60", "release 0", "run 10" };
+
     protected static string start(string scene, float seconds = 0.2f)
     {
         EngineLoop.loadFirstScene(scene);

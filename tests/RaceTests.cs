@@ -4,11 +4,6 @@ using Xunit;
 // Jobs 4, 5, 6, 7 and 16: the race, pause and restart, crashes, the race-ended screen and the track extras.
 public class RaceTests : GameTest
 {
-    // Thrust up through the finish line and both checkpoints, then fall back through the finish line.
-    private static readonly string[] threeLaps = {
-        "touch 0 800 400", "run 131", "release 0", "run 139", "touch 0 800 400", "run 155", "release 0", "run 139",
-        "touch 0 800 400", "run 155", "release 0", "run 139", "touch 0 800 400", "run 60", "release 0", "run 10" };
-
     private static GameObject rocket() { return GameObject.FindGameObjectWithTag("Player"); }
 
     private static RocketStatus status() { return rocket().GetComponent<PlayerRocketBehavior>().rocketStatus; }

@@ -4,10 +4,6 @@ using Xunit;
 // Jobs 12, 13 and 15: leaderboards, ads and exit, music and sound.
 public class ServiceTests : GameTest
 {
-    private static readonly string[] threeLaps = {
-        "touch 0 800 400", "run 131", "release 0", "run 139", "touch 0 800 400", "run 155", "release 0", "run 139",
-        "touch 0 800 400", "run 155", "release 0", "run 139", "touch 0 800 400", "run 60", "release 0", "run 10" };
-
     // The race-ended screen of a race on the Oval with this best lap and rocket; its leaderboard button's output.
     private static string raceEndedBoard(float bestLap, int rocket)
     {
