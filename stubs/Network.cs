@@ -53,7 +53,6 @@ namespace UnityEngine
         internal BitStream(BinaryWriter writer, BinaryReader reader) { this.writer = writer; this.reader = reader; }
 
         public bool isWriting { get { return writer != null; } }
-        public bool isReading { get { return reader != null; } }
 
         public void Serialize(ref float value)
         {
