@@ -25,7 +25,7 @@ public class LevelLoader : SingletonGameObjectMonoBehaviour<LevelLoader>
         isLoadingALevel = false;
         loadingLevelAlreadyScheduled = false;
 
-        if (instance == this && (System.Array.IndexOf(GlobalSettings.trackLevelNames, Application.loadedLevelName) >= 0 || Application.loadedLevelName == "Track_TrainingGrounds"))
+        if (System.Array.IndexOf(GlobalSettings.trackLevelNames, Application.loadedLevelName) >= 0 || Application.loadedLevelName == "Track_TrainingGrounds")
         {
             loadTrackCommonSceneOnTopOfCurrentOne();
         }
