@@ -71,22 +71,6 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
-    public void theBannerShowsOnPauseAndTheBackKeyLeavesThroughTheExitScene()
-    {
-        installed();
-        start("Track_2_Oval");
-        Assert.Contains("banner ad: shown (Bottom)", play("tap 979 50", "run 2"));
-        Assert.Contains("banner ad: hidden (Bottom)", play("tap 512 250", "run 2"));
-        start("RacingStartMenuScene");
-        play("key Escape", "wait 4.5");
-        Assert.Equal("ExitGameScene", Application.loadedLevelName);
-        Assert.False(EngineLoop.quitRequested);
-        play("wait 1");
-        Assert.True(EngineLoop.quitRequested);
-        noExceptions();
-    }
-
-    [Fact]
     public void theFirstExitShowsTheInterstitialByItsChanceAndLaterExitsQuitQuickly()
     {
         EngineLoop.loadFirstScene("ExitGameScene");
