@@ -25,7 +25,7 @@ public static partial class Scenes
         EngineLoop.registerScene("AndroidAdditionsToTrackCommon", () => { singletons(); androidLeaderBoardManager(); });
         EngineLoop.registerScene("RaceEndedScene", raceEndedScene);
         EngineLoop.registerScene("DuelCaveScene", duelCaveScene);
-        EngineLoop.describeScene = describeNetworkRockets;
+        EngineLoop.describeScene = describeRockets;
     }
 
     // A leaderboard mapping for each track and ship.
@@ -382,10 +382,9 @@ public static partial class Scenes
         gui.AIRocketPrefab = Prefabs.get("AIRocket");
     }
 
-    // In a network game the screen shows each rocket as this process has it: owner, place, heading and its status.
-    private static void describeNetworkRockets(StringBuilder sb)
+    // The screen shows each rocket as this process has it: owner, place, heading and its status.
+    private static void describeRockets(StringBuilder sb)
     {
-        if (!Network.isServer && !Network.isClient) return;
         foreach (GameObject go in GameObject.FindGameObjectsWithTag("Player"))
         {
             NetworkedAndShootingPlayerRocketBehaviour r = go.GetComponent<NetworkedAndShootingPlayerRocketBehaviour>();
