@@ -96,7 +96,8 @@ public static partial class Scenes
 
     // --- the singletons every scene starts with, so any scene can be the first ---
 
-    public static void singletons()
+    // The splash has no music player or audio listener: the menu, loaded over it, holds them.
+    public static void singletons(bool music = true)
     {
         add<LevelLoader>(obj("LevelLoader"));
 
@@ -106,14 +107,17 @@ public static partial class Scenes
             new SfxHandler.AudioClipWithVolume { clip = clip("shipDestroyed_debris") } };
         sfx.shipDestroyedMaxRandomDelay = new[] { 0.1f, 0.5f };
 
-        GameObject music = obj("MusicPlayer");
-        MusicPlayer player = add<MusicPlayer>(music);
-        player.musicPlayerAudioSource = add<AudioSource>(music);
-        fillClips<MusicPlayer.AudioClipWithVolume>(player, c => new MusicPlayer.AudioClipWithVolume { clip = c, volume = 0.8f });
-        player.splashScene = "SplashScene";
-        player.mainMenuScene = "RacingStartMenuScene";
-        player.trackCommonScene = "TrackCommon";
-        player.endMenuScene = "RaceEndedScene";
+        if (music)
+        {
+            GameObject musicObject = obj("MusicPlayer");
+            MusicPlayer player = add<MusicPlayer>(musicObject);
+            player.musicPlayerAudioSource = add<AudioSource>(musicObject);
+            fillClips<MusicPlayer.AudioClipWithVolume>(player, c => new MusicPlayer.AudioClipWithVolume { clip = c, volume = 0.8f });
+            player.splashScene = "SplashScene";
+            player.mainMenuScene = "RacingStartMenuScene";
+            player.trackCommonScene = "TrackCommon";
+            player.endMenuScene = "RaceEndedScene";
+        }
 
         add<LeaderBoardManager>(obj("LeaderBoardManager")).iosLeaderBoardPrefix = "cava";
 
@@ -133,6 +137,7 @@ public static partial class Scenes
         onScreen.restartUp = tex("Btn_Restart");
         onScreen.restartDown = tex("Btn_Restart_Down");
 
+        if (!music) return;
         GameObject listener = obj("AudioListener");
         add<AudioListener>(listener);
         add<AudioListenerHandler>(listener);
@@ -143,7 +148,7 @@ public static partial class Scenes
 
     private static void splashScene()
     {
-        singletons();
+        singletons(false);
         GUITexture logo = guiTexture("Logo", null, "Logo_NorthwindStudio", new Rect(0, 0, 1024, 768));
         logo.transform.position = new Vector3(0, 0, 1);
         GuiTextureFader fader = add<GuiTextureFader>(logo.gameObject);
@@ -239,16 +244,22 @@ public static partial class Scenes
         Toggle tilt = add<Toggle>(obj("TiltToggle"));
         Toggle joystick = add<Toggle>(obj("OnScreenJoystickToggle"));
         handler.buttonsToggle = add<Toggle>(obj("ButtonsToggle"));
-        handler.tiltSensitivitySlider = add<Slider>(obj("TiltSensitivitySlider"));
-        handler.joystickSensitivitySlider = add<Slider>(obj("JoystickSensitivitySlider"));
-        handler.buttonsSensitivitySlider = add<Slider>(obj("ButtonsSensitivitySlider"));
+        // The three control modes are one toggle group.
+        tilt.group = joystick.group = handler.buttonsToggle.group = add<ToggleGroup>(handler.gameObject);
+        // Only the settings menu has sliders: the first-install selections save no sensitivity.
+        if (leaveButton == "MainMenuButton")
+        {
+            handler.tiltSensitivitySlider = add<Slider>(obj("TiltSensitivitySlider"));
+            handler.joystickSensitivitySlider = add<Slider>(obj("JoystickSensitivitySlider"));
+            handler.buttonsSensitivitySlider = add<Slider>(obj("ButtonsSensitivitySlider"));
+            handler.tiltSensitivitySlider.onValueChanged.AddListener(handler.SliderUpdated);
+            handler.joystickSensitivitySlider.onValueChanged.AddListener(handler.JoystickSliderUpdated);
+            handler.buttonsSensitivitySlider.onValueChanged.AddListener(handler.ButtonsSliderUpdated);
+        }
         handler.globalLeaderBoardsToggle = add<Toggle>(obj("LeaderBoardsToggle"));
         tilt.onValueChanged.AddListener(handler.TiltClicked);
         joystick.onValueChanged.AddListener(handler.OnScreenJoystickClicked);
         handler.buttonsToggle.onValueChanged.AddListener(handler.ButtonsClicked);
-        handler.tiltSensitivitySlider.onValueChanged.AddListener(handler.SliderUpdated);
-        handler.joystickSensitivitySlider.onValueChanged.AddListener(handler.JoystickSliderUpdated);
-        handler.buttonsSensitivitySlider.onValueChanged.AddListener(handler.ButtonsSliderUpdated);
         handler.globalLeaderBoardsToggle.onValueChanged.AddListener(handler.LeaderBoardClicked);
         Button leave = add<Button>(obj(leaveButton));
         if (leaveButton == "MainMenuButton") leave.onClick.AddListener(handler.MainMenuButtonClicked);

@@ -22,7 +22,12 @@ public static partial class Scenes
         EngineLoop.registerScene("Track_TrainingGrounds", trainingGrounds);
         EngineLoop.registerScene("Track_2_Oval_Inverted", invertedOval);
         EngineLoop.registerScene("TrackCommon", trackCommon);
-        EngineLoop.registerScene("AndroidAdditionsToTrackCommon", () => { singletons(); androidLeaderBoardManager(); });
+        EngineLoop.registerScene("AndroidAdditionsToTrackCommon", () =>
+        {
+            singletons();
+            androidLeaderBoardManager();
+            add<AndroidButtonsHandler>(obj("AndroidButtonsHandler"));
+        });
         EngineLoop.registerScene("RaceEndedScene", raceEndedScene);
         EngineLoop.registerScene("DuelCaveScene", duelCaveScene);
         EngineLoop.describeScene = describeRockets;

@@ -12,6 +12,7 @@ public class AndroidButtonsHandler : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if(Input.GetKeyDown(KeyCode.Escape)){
+			Time.timeScale = 1;
 			if(Application.loadedLevelName == "RacingStartMenuScene"){
 				LevelLoader.getInstance().loadLevelNow("ExitGameScene");
 			}else{

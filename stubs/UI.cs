@@ -39,17 +39,39 @@ namespace UnityEngine.UI
 
         [NonSerialized] public ToggleEvent onValueChanged = new ToggleEvent();
         private bool on = true;
+        private ToggleGroup inGroup;
 
+        // As in Unity, a toggle turned on turns the others of its group off, and the group's last one stays on.
         public bool isOn
         {
             get { return on; }
             set
             {
                 if (on == value) return;
+                if (!value && inGroup != null && !inGroup.toggles.Exists(t => t != this && t.on)) return;
                 on = value;
+                if (value && inGroup != null)
+                    foreach (Toggle other in inGroup.toggles.ToArray())
+                        if (other != this) other.isOn = false;
                 onValueChanged.Invoke(value);
             }
         }
+
+        public ToggleGroup group
+        {
+            get { return inGroup; }
+            set
+            {
+                if (inGroup != null) inGroup.toggles.Remove(this);
+                inGroup = value;
+                if (value != null) value.toggles.Add(this);
+            }
+        }
+    }
+
+    public class ToggleGroup : Behaviour
+    {
+        [NonSerialized] internal readonly List<Toggle> toggles = new List<Toggle>();
     }
 
     public class Slider : Behaviour

@@ -15,6 +15,13 @@ public class MenuTests : GameTest
         Assert.Contains("gui button Btn_Track_Oval", menu);
         Assert.Contains("audio MusicPlayer mainMenuClip (0.8, loop)", menu);
         noExceptions();
+
+        // Music turned off stays off from the next launch's splash on.
+        play("tap 700 80", "run 1");
+        EngineLoop.reset();
+        GlobalSettings.musicIsOn = true;
+        start("SplashScene");
+        Assert.DoesNotContain("audio MusicPlayer", play("wait 5"));
     }
 
     [Fact]
@@ -106,10 +113,18 @@ public class MenuTests : GameTest
     [Fact]
     public void escapeLeavesTheMenuForTheExitSceneAndAnyOtherSceneForTheMenu()
     {
+        installed();
         start("SettingsMenu");
         play("key Escape", "run 1");
         Assert.Equal("RacingStartMenuScene", Application.loadedLevelName);
         play("key Escape", "run 1");
         Assert.Equal("ExitGameScene", Application.loadedLevelName);
+
+        // From a paused race the menu comes back running, and its track buttons race again.
+        start("Track_2_Oval");
+        play("tap 979 50", "run 3", "key Escape", "run 1");
+        Assert.Equal("RacingStartMenuScene", Application.loadedLevelName);
+        play("tap 200 480", "wait 0.5");
+        Assert.Equal("Track_2_Oval", Application.loadedLevelName);
     }
 }
