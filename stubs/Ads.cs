@@ -28,12 +28,14 @@ namespace GoogleMobileAds.Api
     {
     }
 
+    // As over a network, a requested banner is loaded, and AdLoaded raised, from the next frame on.
     public class BannerView
     {
         static readonly List<BannerView> live = new List<BannerView>();
 
         readonly AdPosition position;
         bool loaded;
+        int loadFrame = -1;
         bool visible = true;
 
         public event EventHandler<EventArgs> AdLoaded;
@@ -46,9 +48,21 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            loaded = true;
-            if (AdLoaded != null)
-                AdLoaded(this, EventArgs.Empty);
+            loadFrame = Time.frameCount;
+        }
+
+        // Called at the start of each frame by the engine loop.
+        internal static void deliverLoads()
+        {
+            foreach (BannerView banner in live.ToArray())
+            {
+                if (banner.loadFrame < 0 || Time.frameCount <= banner.loadFrame)
+                    continue;
+                banner.loadFrame = -1;
+                banner.loaded = true;
+                if (banner.AdLoaded != null)
+                    banner.AdLoaded(banner, EventArgs.Empty);
+            }
         }
 
         public void Show()

@@ -114,10 +114,19 @@ namespace UnityEngine
         public float speed = 1f;
         public bool animatePhysics;
         [NonSerialized] private float time;
+        [NonSerialized] private string state;
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
+            state = stateName;
             time = normalizedTime;
+        }
+
+        // Enabled and moving through a state at a speed the screen shows.
+        internal string describe()
+        {
+            if (!enabled || state == null || speed < 0.005f) return null;
+            return "animator " + name + " " + state + " speed " + speed.ToString("0.00", CultureInfo.InvariantCulture) + "\n";
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -160,6 +169,7 @@ namespace UnityEngine
                 LineRenderer line = go.GetComponent<LineRenderer>();
                 if (line != null && line.enabled)
                     lines.Append("line ").Append(go.name).Append(' ').Append(line.positions[0]).Append(" -> ").Append(line.positions[1]).Append('\n');
+                foreach (Animator animator in go.GetComponents<Animator>()) lines.Append(animator.describe());
             }
             listed(sb, "bodies: ", bodies);
             listed(sb, "effects: ", effects);

@@ -106,6 +106,7 @@ namespace UnityEngine
         {
             Time.advance();
             networkPoll();
+            GoogleMobileAds.Api.BannerView.deliverLoads();
             while (pendingLoads.Count > 0)
             {
                 KeyValuePair<int, bool> load = pendingLoads[0];

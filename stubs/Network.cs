@@ -252,10 +252,30 @@ namespace UnityEngine
             return null;
         }
 
+        // The object's scripts serialize its state; where none does, the view syncs its Rigidbody, or else its Transform.
         private static void serialize(NetworkView view, BitStream stream)
         {
             NetworkMessageInfo info = new NetworkMessageInfo { timestamp = Time.time, sender = view.owner };
-            foreach (MonoBehaviour b in view.GetComponents<MonoBehaviour>()) EngineLoop.send(b, "OnSerializeNetworkView", stream, info);
+            bool scripted = false;
+            foreach (MonoBehaviour b in view.GetComponents<MonoBehaviour>()) scripted |= EngineLoop.send(b, "OnSerializeNetworkView", stream, info);
+            if (scripted) return;
+            Rigidbody body = view.GetComponent<Rigidbody>();
+            Transform t = view.transform;
+            Vector3 position = body != null ? body.position : t.localPosition, velocity = body != null ? body.velocity : Vector3.zero;
+            Quaternion rotation = body != null ? body.rotation : t.localRotation;
+            stream.Serialize(ref position);
+            stream.Serialize(ref rotation);
+            if (body != null) stream.Serialize(ref velocity);
+            if (stream.isWriting) return;
+            if (body == null)
+            {
+                t.localPosition = position;
+                t.localRotation = rotation;
+                return;
+            }
+            body.position = position;
+            body.rotation = rotation;
+            body.velocity = velocity;
         }
 
         internal static int sceneId(GameObject go)

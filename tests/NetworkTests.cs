@@ -134,8 +134,9 @@ public class NetworkTests : GameTest
                 mine = rocket(server.send("run 20"), 1);
             } while (mine[3] == "hp 10" && ++tries < 20);
             Assert.True(float.Parse(mine[1]) > 25 && mine[3] != "hp 10", string.Join(" ", mine));
-            play("release 0");
-            Assert.Contains("Updating server's opinion about my hitpoints for rocket of player 1.", EngineLoop.log);
+            string hitPointsNews = "Updating server's opinion about my hitpoints for rocket of player 1.";
+            for (int i = 0; i < 20 && !play("release 0").Contains(hitPointsNews); i++) Thread.Sleep(10);
+            Assert.Contains(hitPointsNews, EngineLoop.log);
 
             // Change weapon twice (to the cannon) and fire once.
             play("key C", "key C", "key Space");
@@ -150,6 +151,29 @@ public class NetworkTests : GameTest
                     Assert.InRange(float.Parse(rocket(atClient, p)[i]) - float.Parse(rocket(atServer, p)[i]), -0.3f, 0.3f);
             Assert.Equal(rocket(atServer, 1)[4], rocket(atClient, 1)[4]);
             noExceptions();
+        }
+    }
+
+    [Fact]
+    public void aServerShotFliesOnTheClientAsOnTheServer()
+    {
+        using (HostProcess server = new HostProcess())
+        {
+            startServer(server);
+            joinFromTheHostList();
+            joinUntil(2, server);
+            // The server fires its cannon upwards from the floor; its shot has no script that serializes it.
+            server.send("wait 2", "key C", "key C", "key Space");
+            float[] heights = new float[2];
+            for (int i = 0; i < 2; i++)
+            {
+                Match atServer = Regex.Match(server.send("run 10"), @"Laser\(Clone\) \([-\d.]+, ([-\d.]+)");
+                Thread.Sleep(20);
+                play("run 10");
+                heights[i] = GameObject.Find("Laser(Clone)").transform.position.y;
+                Assert.InRange(heights[i] - float.Parse(atServer.Groups[1].Value), -3f, 3f);
+            }
+            Assert.True(heights[1] > heights[0] + 2, heights[0] + " -> " + heights[1]);
         }
     }
 

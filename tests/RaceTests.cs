@@ -25,10 +25,11 @@ public class RaceTests : GameTest
     }
 
     [Fact]
-    public void aLapCountsOnlyAfterBothCheckPoints()
+    public void aLapCountsOnlyAfterBothCheckPointsAndTheGhostFliesTheBestLap()
     {
-        start("Track_2_Oval");
-        play("touch 0 800 400", "run 60", "release 0", "run 150");
+        bestTime("Track_2_Oval", 5f);
+        Assert.DoesNotContain("animator", start("Track_2_Oval"));
+        Assert.Contains("animator GhostObject Ghost_Oval speed 2.00", play("touch 0 800 400", "run 60", "release 0", "run 150"));
         TimeKeeper keeper = find<FinishLineBehaviour>("Maalilippu").getTimeKeeper();
         Assert.True(keeper.hasRaceStarted());
         Assert.Equal(1, keeper.getCurrentLap());
@@ -165,6 +166,7 @@ public class RaceTests : GameTest
         start("RaceEndedScene");
         play("tap 425 650", "wait 0.5");
         Assert.Equal("RacingStartMenuScene", Application.loadedLevelName);
+        noExceptions();
     }
 
     [Fact]

@@ -18,7 +18,7 @@ public class RaceEndedBehaviour : MonoBehaviour
 	{
 		if(!LeaderBoardManager.getInstance().globalLeaderBoardsEnabled)
 		{
-			Destroy(leaderBoardButton);
+			leaderBoardButton.gameObject.SetActive(false);
 		}
 		highScoreHandler = new HighScoreHandler();
 

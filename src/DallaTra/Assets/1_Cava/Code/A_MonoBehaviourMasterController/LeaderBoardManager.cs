@@ -312,7 +312,7 @@ public class LeaderBoardManager : SingletonGameObjectMonoBehaviour<LeaderBoardMa
         if (!globalLeaderBoardsEnabled) yield break;
 
         int index = prefix.IndexOf("Rank");
-        label.setText(prefix.Substring(0, index));
+        label.setText(index < 0 ? string.Empty : prefix.Substring(0, index));
         yield break;
     }
 
