@@ -260,19 +260,23 @@ namespace UnityEngine
             foreach (MonoBehaviour b in view.GetComponents<MonoBehaviour>()) scripted |= EngineLoop.send(b, "OnSerializeNetworkView", stream, info);
             if (scripted) return;
             Rigidbody body = view.GetComponent<Rigidbody>();
-            Transform t = view.transform;
-            Vector3 position = body != null ? body.position : t.localPosition, velocity = body != null ? body.velocity : Vector3.zero;
-            Quaternion rotation = body != null ? body.rotation : t.localRotation;
-            stream.Serialize(ref position);
-            stream.Serialize(ref rotation);
-            if (body != null) stream.Serialize(ref velocity);
-            if (stream.isWriting) return;
             if (body == null)
             {
-                t.localPosition = position;
-                t.localRotation = rotation;
+                Vector3 localPosition = view.transform.localPosition;
+                Quaternion localRotation = view.transform.localRotation;
+                stream.Serialize(ref localPosition);
+                stream.Serialize(ref localRotation);
+                if (stream.isWriting) return;
+                view.transform.localPosition = localPosition;
+                view.transform.localRotation = localRotation;
                 return;
             }
+            Vector3 position = body.position, velocity = body.velocity;
+            Quaternion rotation = body.rotation;
+            stream.Serialize(ref position);
+            stream.Serialize(ref rotation);
+            stream.Serialize(ref velocity);
+            if (stream.isWriting) return;
             body.position = position;
             body.rotation = rotation;
             body.velocity = velocity;
