@@ -134,8 +134,14 @@ public class NetworkTests : GameTest
                 mine = rocket(server.send("run 20"), 1);
             } while (mine[3] == "hp 10" && ++tries < 20);
             Assert.True(float.Parse(mine[1]) > 25 && mine[3] != "hp 10", string.Join(" ", mine));
+            // The server's news may reach this engine a frame later.
             string hitPointsNews = "Updating server's opinion about my hitpoints for rocket of player 1.";
-            for (int i = 0; i < 20 && !play("release 0").Contains(hitPointsNews); i++) Thread.Sleep(10);
+            play("release 0");
+            for (int i = 0; i < 20 && !EngineLoop.log.Contains(hitPointsNews); i++)
+            {
+                Thread.Sleep(10);
+                play("run 1");
+            }
             Assert.Contains(hitPointsNews, EngineLoop.log);
 
             // Change weapon twice (to the cannon) and fire once.
