@@ -38,6 +38,13 @@ public class WeaponTests : GameTest
         string fallen = play("wait 3");
         Assert.Contains("Explosion(Clone) x", fallen);
         Assert.True(live("fragment") < 50);
+
+        // Above the track the phaser's ray meets nothing: no beam to the origin, and it fires again.
+        rocket().rigidbody.position = new Vector3(0, 250, 0);
+        string intoTheVoid = play("key C", "key C", "wait 0.6", "key Space");
+        Assert.Contains("line Phaser(Clone)", intoTheVoid);
+        Assert.DoesNotContain("-> (0.0, 0.0, 0.0)", intoTheVoid);
+        Assert.DoesNotContain("line Phaser", play("wait 0.6"));
         noExceptions();
     }
 
@@ -98,13 +105,19 @@ public class WeaponTests : GameTest
     }
 
     [Fact]
-    public void grenadeFragmentsComeBackFromOnePoolOfFifty()
+    public void grenadeFragmentsFlyOutwardAndComeBackFromOnePoolOfFifty()
     {
         string[] lobGrenade = { "touch 0 800 400", "run 40", "key Space", "release 0", "wait 3.1" };
         start("Track_2_Oval", 0.6f);
-        play("key C", "key C");
-        play(lobGrenade);
+        play("key C", "key C", "touch 0 800 400", "run 40", "key Space", "release 0");
+        Vector3 explodedAt = Vector3.zero;
+        for (int i = 0; i < 200 && live("Grenade(Clone)") > 0; i++)
+        {
+            explodedAt = GameObject.Find("Grenade(Clone)").transform.position;
+            play("run 1");
+        }
         List<GameObject> pool = all("fragment");
+        Assert.All(pool, f => Assert.True(Vector3.Dot(f.rigidbody.velocity, f.transform.position - explodedAt) > 0));
         Assert.Equal(50, pool.Count(g => g.activeSelf));
         foreach (GameObject fragment in pool) GrenadeWeapon.destroyFragment(fragment.rigidbody);
         play(lobGrenade);

@@ -53,10 +53,10 @@ class PhaserWeapon : Weapon {
 		float currentTime = Time.time;
 		while (currentTime - howLongToFire < _startedFiringTime) {
 			RaycastHit hit;
-			Physics.Raycast(_spawn.position, _spawn.up, out hit);
+			bool hitSomething = Physics.Raycast(_spawn.position, _spawn.up, out hit);
 			lineRenderer.SetPosition(0, _spawn.position);
-			lineRenderer.SetPosition(1, hit.point);
-			UnityEngine.Object.Instantiate(explosion, hit.point, Quaternion.FromToRotation(hit.point, _spawn.position));
+			lineRenderer.SetPosition(1, hitSomething ? hit.point : _spawn.position);
+			if(hitSomething) UnityEngine.Object.Instantiate(explosion, hit.point, Quaternion.FromToRotation(hit.point, _spawn.position));
 			currentTime = Time.time;			
 			yield return new WaitForFixedUpdate();
 		}
@@ -70,13 +70,13 @@ class PhaserWeapon : Weapon {
 		float currentTime = Time.time;
 		while (currentTime - howLongToFire < this.startedFiringTime) {
 			RaycastHit hit;
-			Physics.Raycast(spawn.position, spawn.up, out hit);
+			bool hitSomething = Physics.Raycast(spawn.position, spawn.up, out hit);
 			LineRenderer lineRenderer = shotClone.GetComponent<LineRenderer>();
 			lineRenderer.SetPosition(0, spawn.position);
-			lineRenderer.SetPosition(1, hit.point);
-			UnityEngine.Object.Instantiate(explosion, hit.point, Quaternion.FromToRotation(hit.point, spawn.position));
+			lineRenderer.SetPosition(1, hitSomething ? hit.point : spawn.position);
+			if(hitSomething) UnityEngine.Object.Instantiate(explosion, hit.point, Quaternion.FromToRotation(hit.point, spawn.position));
 			currentTime = Time.time;
-			inflictDamageOn(hit.collider.gameObject);
+			if(hitSomething) inflictDamageOn(hit.collider.gameObject);
 			reduceShipBattery();
 			yield return new WaitForFixedUpdate();
 		}

@@ -123,7 +123,7 @@ public class GrenadeWeapon : Weapon
                 }
 
                 Vector3 forceDirection = randomDisplacement.normalized;
-                shotClone.rigidbody.AddRelativeForce(forceDirection * 5.0f, ForceMode.Impulse);
+                shotClone.rigidbody.AddForce(forceDirection * 5.0f, ForceMode.Impulse);
             }
             if (Weapon.getController().isSinglePlayerGame())
             {

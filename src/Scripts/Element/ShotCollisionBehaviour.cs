@@ -11,9 +11,9 @@ public class ShotCollisionBehaviour : MonoBehaviour {
 	}
 	
 	void OnCollisionEnter(Collision hit) {
-		GameObject hitObject = GameObject.Find(hit.contacts[0].thisCollider.name);
+		GameObject hitObject = hit.gameObject;
 		if (hitObject.tag == "World") {
-			Destroy(this);
+			Destroy(gameObject);
 			return;
 		}
 	}
