@@ -15,6 +15,7 @@ public class EnableDisableListenerBasedOnAudioSettings : MonoBehaviour {
 				StartCoroutine(enableAudioAfterFadingCompletes(musicPlayer, audio));
 				return;
 			}
+			audio.enabled = true;
 		}else{
 			audio.enabled = false;
 		}

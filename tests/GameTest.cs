@@ -27,6 +27,8 @@ public abstract class GameTest : IDisposable
         GlobalSettings.tiltSensitivity = GlobalSettings.joystickSensitivity = GlobalSettings.buttonsSensitivity = 1f;
         GlobalSettings.bestLapTimeOfLastFinishedRace = 0;
         typeof(MusicPlayer).GetField("previousLevel", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
+        // The rockets' shared frame counter, which times their world look-ahead, starts at 0 as in a fresh launch.
+        typeof(PlayerRocketBehavior).GetField("frame", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
     }
 
     public void Dispose()
@@ -52,8 +54,8 @@ public abstract class GameTest : IDisposable
 
     // Three laps on a track: thrust up through the finish line and both checkpoints, fall back through the finish line.
     protected static readonly string[] threeLaps = {
-        "touch 0 800 400", "run 131", "release 0", "run 139", "touch 0 800 400", "run 155", "release 0", "run 139",
-        "touch 0 800 400", "run 155", "release 0", "run 139", "touch 0 800 400", "run 60", "release 0", "run 10" };
+        "touch 0 800 400", "run 131", "release 0", "run 160", "touch 0 800 400", "run 155", "release 0", "run 160",
+        "touch 0 800 400", "run 155", "release 0", "run 160", "touch 0 800 400", "run 60", "release 0", "run 10" };
 
     protected static string start(string scene, float seconds = 0.2f)
     {

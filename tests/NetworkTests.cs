@@ -169,7 +169,7 @@ public class NetworkTests : GameTest
             joinFromTheHostList();
             joinUntil(2, server);
             // The server fires its cannon upwards from the floor; its shot has no script that serializes it.
-            server.send("wait 2", "key C", "key C", "key Space");
+            server.send("wait 3", "key C", "key C", "key Space");
             float[] heights = new float[2];
             for (int i = 0; i < 2; i++)
             {

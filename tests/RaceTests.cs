@@ -14,10 +14,10 @@ public class RaceTests : GameTest
         string race = start("Track_2_Oval");
         Assert.Contains("text GuiTextTime \"     Go!\"", race);
         Assert.Contains("text FlyingText \"Race started\"", play("touch 0 800 400", "run 131"));
-        string secondLap = play("release 0", "run 139", "touch 0 800 400", "run 155", "release 0", "run 139");
+        string secondLap = play("release 0", "run 160", "touch 0 800 400", "run 155", "release 0", "run 160");
         Assert.Contains("text GuiTextLap \"Lap: 2/3\"", secondLap);
         Assert.Contains("text GuiTextBestTime \"Best: ", secondLap);
-        play("touch 0 800 400", "run 155", "release 0", "run 139", "touch 0 800 400", "run 60", "release 0", "run 10");
+        play("touch 0 800 400", "run 155", "release 0", "run 160", "touch 0 800 400", "run 60", "release 0", "run 10");
         Assert.Equal("RaceEndedScene", Application.loadedLevelName);
         Assert.InRange(GlobalSettings.bestLapTimeOfLastFinishedRace, 3f, 8f);
         Assert.Equal(GlobalSettings.bestLapTimeOfLastFinishedRace, PlayerPrefs.GetFloat("Oval_besttime"));
@@ -90,10 +90,15 @@ public class RaceTests : GameTest
     }
 
     [Fact]
-    public void crashesCostHitPointsByImpactSpeedBand()
+    public void aRocketFallingTowardsTheWorldIsSlowedAndCrashesCostHitPointsByImpactSpeedBand()
     {
         start("Track_2_Oval", 1f);
         Rigidbody body = rocket().GetComponent<Rigidbody>();
+        // Falling onto the floor, the rocket's look-ahead ray brakes it every eighth frame; free fall would end at -13.1.
+        body.position = new Vector3(0, 20f, 0);
+        body.velocity = new Vector3(0, -10f, 0);
+        play("run 16");
+        Assert.True(body.velocity.y > -10f - 9.81f * 0.32f + 0.3f);
         float[] speeds = { 10f, 30f, 50f };
         float[] costs = { 7f / 65, 13f / 65, 20f / 65 };
         status().hitPoints = 100;
@@ -103,7 +108,8 @@ public class RaceTests : GameTest
             body.position = new Vector3(0, 4f, 0);
             body.velocity = new Vector3(0, -speeds[i], 0);
             string hit = play("run 20");
-            Assert.InRange((before - status().getHealth()) / costs[i], speeds[i], speeds[i] + 3);
+            // Gravity adds up to 3; a braking frame just before the impact takes off up to 4 %.
+            Assert.InRange((before - status().getHealth()) / costs[i], speeds[i] * 0.96f, speeds[i] + 3);
             Assert.Contains("sound: rocketHitsTrack", hit);
             play("wait 1");
         }

@@ -126,6 +126,10 @@ public class RulesTests : GameTest
         Assert.True(input.wantsToRotateLeft());
         EngineLoop.tilt(0.5f);
         Assert.True(input.wantsToRotateRight());
+        EngineLoop.tilt(-1f);
+        float fullLeft = input.getModifiedRotationSpeedBasedOnDeviceAccelerometer();
+        EngineLoop.tilt(1f);
+        Assert.Equal(fullLeft, input.getModifiedRotationSpeedBasedOnDeviceAccelerometer());
         Assert.False(input.playerWantsToMoveForward());
         EngineLoop.touch(0, 800, 400);
         Assert.True(input.playerWantsToMoveForward());

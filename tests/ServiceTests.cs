@@ -92,6 +92,7 @@ public class ServiceTests : GameTest
     {
         installed();
         Assert.Contains("audio MusicPlayer mainMenuClip (0.8, loop)", start("RacingStartMenuScene", 1f));
+        Assert.True(find<AudioListener>("AudioListener").enabled);
         string loaded = play("tap 200 480", "wait 0.7");
         Assert.Matches(@"audio MusicPlayer mainMenuClip \(0\.[1-7]\d*, loop\)", loaded);
         Assert.Contains("sound: rocketHitsTrack", loaded);
@@ -101,7 +102,7 @@ public class ServiceTests : GameTest
         Assert.Contains("sound: finishLineEntered", race);
         Assert.Matches(@"thrusters \(0\.\d+\)", play("release 0", "run 3"));
         Assert.DoesNotContain("thrusters", play("wait 0.5"));
-        Assert.Contains("sound: applause", play("run 110", "touch 0 800 400", "run 155"));
+        Assert.Contains("sound: applause", play("run 132", "touch 0 800 400", "run 155"));
 
         start("Track_Template_Gamma");
         Assert.Contains("sound: teleporting", play("touch 0 800 400", "run 200"));

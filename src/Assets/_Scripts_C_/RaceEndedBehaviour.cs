@@ -16,7 +16,7 @@ public class RaceEndedBehaviour : MonoBehaviour
 
 	void Start()
 	{
-		if(!LeaderBoardManager.getInstance().globalLeaderBoardsEnabled)
+		if(LeaderBoardManager.getInstance() == null || !LeaderBoardManager.getInstance().globalLeaderBoardsEnabled)
 		{
 			leaderBoardButton.gameObject.SetActive(false);
 		}

@@ -324,6 +324,8 @@ public class PlayerInput
 
         if (dir.z > maximumAngleToUse)
             dir.z = maximumAngleToUse;
+        else if (dir.z < -maximumAngleToUse)
+            dir.z = -maximumAngleToUse;
 
         return dir.z * dir.z;
     }

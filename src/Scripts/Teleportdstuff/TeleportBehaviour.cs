@@ -48,6 +48,8 @@ public class TeleportBehaviour : MonoBehaviour {
             rocketMesh = GameObject.Find("Mesh_Rocket");
             if (rocketMesh == null) {
                 Debug.Log("didn't find rocket mesh anymore, exiting");
+                isTeleporting = false;
+                yield break;
             }
         }
         Material newMaterial = new Material(rocketMesh.renderer.material);

@@ -65,11 +65,11 @@ public class ShowGoogleAdsInterstitial : MonoBehaviour {
 
 	public void showInterstitialNowAndThen(VoidFunction function) {
 		interstitial = new InterstitialAd(adUnitId);
+		interstitial.AdFailedToLoad += (object sender, AdFailedToLoadEventArgs args) => {
+			function();
+		};
 		StartCoroutine(loadInterstitialAndThen(interstitial, delegate() {
 			interstitial.AdClosed += (object sender, System.EventArgs args) => {
-				function();
-			};
-			interstitial.AdFailedToLoad += (object sender, AdFailedToLoadEventArgs args) => {
 				function();
 			};
 

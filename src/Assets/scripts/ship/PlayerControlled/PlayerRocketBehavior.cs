@@ -347,7 +347,7 @@ public class PlayerRocketBehavior : MonoBehaviour
 	
 	private bool aboutToHitTheWorld(float distance, out Vector3 normal )
 	{
-		if(rigidbody.velocity.x + rigidbody.velocity.y < 0.001f)
+		if(Mathf.Abs(rigidbody.velocity.x) + Mathf.Abs(rigidbody.velocity.y) < 0.001f)
 		{
 			normal = Vector3.zero;
 			return false;
