@@ -107,9 +107,10 @@ public class WeaponTests : GameTest
     [Fact]
     public void grenadeFragmentsFlyOutwardAndComeBackFromOnePoolOfFifty()
     {
-        string[] lobGrenade = { "touch 0 800 400", "run 40", "key Space", "release 0", "wait 3.1" };
+        string[] lobGrenade = { "touch 0 800 400", "run 40", "key Space", "release 0" };
         start("Track_2_Oval", 0.6f);
-        play("key C", "key C", "touch 0 800 400", "run 40", "key Space", "release 0");
+        play("key C", "key C");
+        play(lobGrenade);
         Vector3 explodedAt = Vector3.zero;
         for (int i = 0; i < 200 && live("Grenade(Clone)") > 0; i++)
         {
@@ -121,6 +122,7 @@ public class WeaponTests : GameTest
         Assert.Equal(50, pool.Count(g => g.activeSelf));
         foreach (GameObject fragment in pool) GrenadeWeapon.destroyFragment(fragment.rigidbody);
         play(lobGrenade);
+        play("wait 3.1");
         Assert.Equal(pool, all("fragment"));
         Assert.Equal(50, live("fragment"));
     }
