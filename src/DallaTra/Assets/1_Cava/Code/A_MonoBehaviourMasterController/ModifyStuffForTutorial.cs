@@ -31,11 +31,12 @@ public class ModifyStuffForTutorial : MonoBehaviour
     IEnumerator removeUnnecessaryGameObjects()
     {
         GameObject controlInfoImage = GameObject.Find("ControlInfo_Image_OnSreenAndFade");
+        int startFrame = Time.frameCount;
         while (controlInfoImage == null)
         {
             yield return new WaitForSeconds(0.305f);
             controlInfoImage = GameObject.Find("ControlInfo_Image_OnSreenAndFade");
-            if (Time.frameCount > 300) yield break;
+            if (Time.frameCount - startFrame > 300) yield break;
         }
         Destroy(controlInfoImage);
     }
