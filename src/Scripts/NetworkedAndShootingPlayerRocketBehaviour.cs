@@ -42,7 +42,7 @@ public class NetworkedAndShootingPlayerRocketBehaviour : PlayerRocketBehavior
 		}
 		else
 		{
-			weapons = new Weapon[8];
+			weapons = new Weapon[numWeapons];
 			weapons[0] = new GrenadeWeapon(weaponLoadingTimeSeconds);
 			attachWeaponAppearanceToShipAtLocation(1, weapons[0]);
 			weapons[1] = new BurstGunWeapon(3);

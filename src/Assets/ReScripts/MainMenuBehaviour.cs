@@ -139,7 +139,7 @@ public class MainMenuBehaviour : MonoBehaviour {
 		
 		rotateToSelectedShip();
 	
-		Application.targetFrameRate = 60;
+		Application.targetFrameRate = GlobalSettings.targetFrameRate;
 		
 		hideModalWindowLayoutDesignGameObjects();
 	
@@ -176,7 +176,7 @@ public class MainMenuBehaviour : MonoBehaviour {
 				
 				float time = highScoreHandler.getBestTime(sceneName, shipName);
 				string timeFormatted = time.ToString("0.00");
-				if(time == 1e11f){
+				if(time == RaceEndedBehaviour.HighScoreHandler.noBestTimeIndicator){
 					timeFormatted = "-.--";
 				}
 				
@@ -193,7 +193,7 @@ public class MainMenuBehaviour : MonoBehaviour {
 					
 					float time = highScoreHandler.getBestTime(sceneName, shipName);
 					string timeFormatted = time.ToString("0.00");
-					if(time == 1e11f){
+					if(time == RaceEndedBehaviour.HighScoreHandler.noBestTimeIndicator){
 						timeFormatted = "-.--";
 					}
 					
@@ -473,7 +473,7 @@ public class MainMenuBehaviour : MonoBehaviour {
 		spaceShipCarousel.rotateToNextShip();
 		GlobalSettings.selectedRocket++;
 		
-		if(GlobalSettings.selectedRocket >= 3){
+		if(GlobalSettings.selectedRocket >= GlobalSettings.numRocketModels){
 			GlobalSettings.selectedRocket = 0;
 		}
 	}

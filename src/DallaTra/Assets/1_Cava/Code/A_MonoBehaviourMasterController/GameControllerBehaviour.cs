@@ -69,7 +69,7 @@ public class GameControllerBehaviour : FindableGameObjectBehaviour<GameControlle
     protected virtual void Start()
     {
         useGUILayout = false;
-        Application.targetFrameRate = 60;
+        Application.targetFrameRate = GlobalSettings.targetFrameRate;
 
         scaleOnScreenControlInfoImageAccordingToResolution();
     }
@@ -180,9 +180,9 @@ public class GameControllerBehaviour : FindableGameObjectBehaviour<GameControlle
             currentTime = new RaceEndedBehaviour.HighScoreHandler().getBestTime(trackName, GlobalSettings.getSelectedRocketName());
         }
 
-        else currentTime = 1e11f;
+        else currentTime = RaceEndedBehaviour.HighScoreHandler.noBestTimeIndicator;
         string bestTimeText = currentTime.ToString("0.00");
-        if (currentTime == 1e11f) bestTimeText = "-.--";
+        if (currentTime == RaceEndedBehaviour.HighScoreHandler.noBestTimeIndicator) bestTimeText = "-.--";
 
         timeAndRankLabel.setText("Your best: " + bestTimeText);
 
