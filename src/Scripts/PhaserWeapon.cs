@@ -12,8 +12,8 @@ class PhaserWeapon : Weapon {
 	public PhaserWeapon() : base() {
 		isFiring = false;
 		shotClone = null;
-		this.phaserShotPrefab = Weapon.getController().phaserPrefab as GameObject;
-		this.appearancePrefab = Weapon.getController().phaserAppearancePrefab as GameObject;
+		this.phaserShotPrefab = Weapon.getController().phaserPrefab;
+		this.appearancePrefab = Weapon.getController().phaserAppearancePrefab;
 		weaponName = "Phaser";
 	}
 
@@ -42,7 +42,7 @@ class PhaserWeapon : Weapon {
 	}
 	
 	private static IEnumerator timerEventForRPC(float howLongToFire, GameObject clientPhaserWeaponGameObject, GameObject _shotClone, float _startedFiringTime) {
-		GameObject explosion = Weapon.getController().phaserExplosion as GameObject;
+		GameObject explosion = Weapon.getController().phaserExplosion;
 		Transform _spawn = clientPhaserWeaponGameObject.transform.GetChild(0);
 		if(_spawn == null) throw new UnityException("Client's shotspawn is null!");
 		
@@ -65,7 +65,7 @@ class PhaserWeapon : Weapon {
 	}
 	
 	private IEnumerator timerEvent(float howLongToFire) {
-		GameObject explosion = Weapon.getController().phaserExplosion as GameObject;
+		GameObject explosion = Weapon.getController().phaserExplosion;
 		
 		float currentTime = Time.time;
 		while (currentTime - howLongToFire < this.startedFiringTime) {

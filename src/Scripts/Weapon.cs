@@ -141,7 +141,7 @@ public abstract class Weapon {
 	}
 	
 	protected GameObject instantiateNewShotAtSpawnPoint() {
-		spawn = this.weaponGameObject.transform.GetChild(0) as Transform;
+		spawn = this.weaponGameObject.transform.GetChild(0);
 		if(spawn == null) {
 			Debug.Log("Shotspawn on nulli!!!");
 			throw new UnityException("Shotspawn is null, did the weapon have a spawnpoint as child?");
@@ -166,7 +166,7 @@ public abstract class Weapon {
 
 	public GameObject getAppearancePrefab() {
 		if(appearancePrefab == null) {
-			appearancePrefab = getController().DefaultWeaponAppearancePrefab as GameObject;
+			appearancePrefab = getController().DefaultWeaponAppearancePrefab;
 		}
 		return appearancePrefab;
 	}

@@ -63,7 +63,7 @@ public class GuiTextureFader : MonoBehaviour {
 	}
 	
 	IEnumerator fadeOncePerFrame(float start, float end, float duration){
-		float speed = 1.0f/(float) duration;
+		float speed = 1.0f/duration;
 		
 		float t = 0f;
 		while(t < 1.0f){

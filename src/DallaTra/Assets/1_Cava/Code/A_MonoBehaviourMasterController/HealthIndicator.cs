@@ -24,7 +24,7 @@ public class HealthIndicator : MonoBehaviour
                 GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerRocketBehavior>().rocketStatus;
 			return 1.0f;
 		}
-        return (rocketStatus.getHealth() / (float)rocketStatus.maxHitPoints) ;
+        return (rocketStatus.getHealth() / rocketStatus.maxHitPoints) ;
 	}
 	
 	// Update is called once per frame
