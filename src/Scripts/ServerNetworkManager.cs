@@ -30,8 +30,7 @@ public class ServerNetworkManager : MonoBehaviour {
 			Debug.Log("rocket with weapons and networking not found, skipping weapon creation");
 			return;
 		}
-		int numWeapons = NetworkedAndShootingPlayerRocketBehaviour.numWeapons;
-		playerBehaviour.weapons = new Weapon[numWeapons];
+		playerBehaviour.weapons = new Weapon[NetworkedAndShootingPlayerRocketBehaviour.numWeapons];
 		playerBehaviour.weapons[0] = new GrenadeWeapon(playerBehaviour.weaponLoadingTimeSeconds);
 		playerBehaviour.attachWeaponAppearanceToShipAtLocation(1, playerBehaviour.weapons[0]);
 		

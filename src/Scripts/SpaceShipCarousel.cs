@@ -51,9 +51,8 @@ public class SpaceShipCarousel : MonoBehaviour {
 		
 		playRotationSound();
 		int stepCount = 30;
-		float fStepCount = stepCount;
 		for (int i = 0; i < stepCount; ++i) {
-			target.Rotate(new Vector3(x / fStepCount, 0, 0));
+			target.Rotate(new Vector3(x / stepCount, 0, 0));
 			yield return new WaitForSeconds(0.015f);
 		}
 	}

@@ -83,8 +83,7 @@ public class ButtonsInputHandler : RocketInputHandler
 	public bool wantsToRotateLeft()
 	{
 		if(getXAcceleration() != 0){
-			bool answer = getXAcceleration() < -this.turningTreshold;
-			return answer;
+			return getXAcceleration() < -this.turningTreshold;
 		}else{
 			this.isTurningLeft = false;
 			return false;
@@ -95,8 +94,7 @@ public class ButtonsInputHandler : RocketInputHandler
 	public bool wantsToRotateRight()
 	{
 		if(getXAcceleration() != 0){
-			bool answer = getXAcceleration() > this.turningTreshold;
-			return answer;
+			return getXAcceleration() > this.turningTreshold;
 		}else{
 			this.isTurningRight = false;
 			return false;

@@ -92,8 +92,6 @@ public class RaceEndedBehaviour : MonoBehaviour
 		float cameraX = camera.transform.position.x;
 		while(cameraX != x)
 		{
-			const float lockTimeSoThereIsNoInfiniteLoopInCaseOfCalculationError = 0.00001f; 
-			float movement = lockTimeSoThereIsNoInfiniteLoopInCaseOfCalculationError;
 			float distance = Mathf.Abs(x - camera.transform.position.x);
 			float direction = (x > camera.transform.position.x ? 1.0f : -1.0f);
 			if(distance < 0.0001f)

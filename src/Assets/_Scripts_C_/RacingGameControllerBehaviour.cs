@@ -8,17 +8,14 @@ public class RacingGameControllerBehaviour : GameControllerBehaviour
 		menuRenderer = MenuRenderer.getInstance();
 		adjustFontSizesAccordingToResolution();
 		GameObject backgroundContainingGameGUI = GameObject.Find("GUI_bar");
-		Rect pixelInset = backgroundContainingGameGUI.GetComponent<GUITexture>().pixelInset;
-		pixelInset = new Rect(0, -198*MenuRenderer.screenResolutionYMultiplier, 2048*MenuRenderer.screenResolutionXMultiplier, 198*MenuRenderer.screenResolutionYMultiplier);
+		Rect pixelInset = new Rect(0, -198*MenuRenderer.screenResolutionYMultiplier, 2048*MenuRenderer.screenResolutionXMultiplier, 198*MenuRenderer.screenResolutionYMultiplier);
 		backgroundContainingGameGUI.GetComponent<GUITexture>().pixelInset = pixelInset;
 		
 		GameObject backButton = GameObject.Find("GUI texture: Restart");
-		pixelInset = backButton.GetComponent<GUITexture>().pixelInset;
 		pixelInset = new Rect(0, -198*MenuRenderer.screenResolutionYMultiplier, 180*MenuRenderer.screenResolutionXMultiplier, 198*MenuRenderer.screenResolutionYMultiplier);
 		backButton.GetComponent<GUITexture>().pixelInset = pixelInset;
 		
 		GameObject settingsButton = GameObject.Find("GUI texture: PauseSettings");
-		pixelInset = settingsButton.GetComponent<GUITexture>().pixelInset;
 		pixelInset = new Rect(-180*MenuRenderer.screenResolutionXMultiplier, -198*MenuRenderer.screenResolutionYMultiplier, 180*MenuRenderer.screenResolutionXMultiplier, 198*MenuRenderer.screenResolutionYMultiplier);
 		settingsButton.GetComponent<GUITexture>().pixelInset = pixelInset;
 		

@@ -75,7 +75,7 @@ public class RocketFactory : MonoBehaviour
 	
 	public void createAIOpponent(GameObject AIRocketPrefab)
 	{
-		GameObject newAI = (GameObject) Instantiate(AIRocketPrefab);
+		Instantiate(AIRocketPrefab);
 	}
 	
 	private void damagedRocketSoundEffect()

@@ -141,8 +141,7 @@ public class PlayerInput
     public float adjustAccordingToAcceloremeter(float rotationSpeed)
     {
 
-        float rslt = 2f * getModifiedRotationSpeedBasedOnDeviceAccelerometer() * rotationSpeed;
-        return rslt;
+        return 2f * getModifiedRotationSpeedBasedOnDeviceAccelerometer() * rotationSpeed;
     }
 
 	public bool wantsToRotateLeft()

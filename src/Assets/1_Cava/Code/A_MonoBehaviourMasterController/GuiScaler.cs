@@ -8,9 +8,7 @@ public class GuiScaler : MonoBehaviour
 
         if (guiTexture) // it's a gui texture
         {
-            Rect aRect = guiTexture.pixelInset;
-            Rect newRect =  MenuRenderer.newRectScaled(aRect);
-            guiTexture.pixelInset = newRect;
+            guiTexture.pixelInset = MenuRenderer.newRectScaled(guiTexture.pixelInset);
         }
         if (guiText)
         {

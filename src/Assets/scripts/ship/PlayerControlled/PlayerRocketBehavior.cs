@@ -183,8 +183,7 @@ public class PlayerRocketBehavior : MonoBehaviour
 	{
 		steerSprite.transform.position  = mainCamera.ScreenToWorldPoint(playerInput.steerCurrentPos);
 		steerSprite.transform.rotation = mainCamera.transform.rotation;
-		Vector3 t = new Vector3 (playerInput.gasStartingPosition.x,  playerInput.gasStartingPosition.y, 10);
-		gasSprite.transform.position  = mainCamera.ScreenToWorldPoint(t);
+		gasSprite.transform.position  = mainCamera.ScreenToWorldPoint(new Vector3 (playerInput.gasStartingPosition.x,  playerInput.gasStartingPosition.y, 10));
 		gasSprite.transform.rotation = mainCamera.transform.rotation;
 
 		if(steerPressedSelector == null)
@@ -442,8 +441,7 @@ public class PlayerRocketBehavior : MonoBehaviour
 			collisionSparkles.transform.rotation = transform.rotation;
 			collisionSparkles.Emit(collisionSparkles.maxParticles);
 			
-			Vector3 v = rigidbody.velocity;
-			rigidbody.velocity = v * 0.9f; // add a bit of slowdown for rocket
+			rigidbody.velocity = rigidbody.velocity * 0.9f; // add a bit of slowdown for rocket
 			
 			CameraShakeToCameraTransform.startShaking ();
 			
