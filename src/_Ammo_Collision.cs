@@ -102,8 +102,8 @@ public class Ammo_Collision : MonoBehaviour
 		{
 			return gameControllerBehaviour;
 		}
-		GameObject gameObject1 = GameObject.Find("GameController");
-		gameControllerBehaviour = (GameControllerBehaviour)gameObject1.GetComponent<Behaviour>();
+		GameObject gameController = GameObject.Find("GameController");
+		gameControllerBehaviour = (GameControllerBehaviour)gameController.GetComponent<Behaviour>();
 		return gameControllerBehaviour;
 	}
 }

@@ -70,9 +70,9 @@ public class ServerNetworkManager : MonoBehaviour {
 		}
 		
 		GameObject player;
-		Vector3 randomSpawnPosition = playerSpawnTransform.position;
-		Quaternion randomSpawnRotation = playerSpawnTransform.rotation;
-		player = (GameObject) Network.Instantiate(playerRocketPrefab, randomSpawnPosition, randomSpawnRotation, 0);
+		Vector3 spawnPosition = playerSpawnTransform.position;
+		Quaternion spawnRotation = playerSpawnTransform.rotation;
+		player = (GameObject) Network.Instantiate(playerRocketPrefab, spawnPosition, spawnRotation, 0);
 		
 		RocketStatus newStatus = new RocketStatus(10f, 10f);
 		newStatus.setType(RocketStatus.Type.LocalHuman);
@@ -91,8 +91,8 @@ public class ServerNetworkManager : MonoBehaviour {
 	private void createNewPlayer() {
 			GameObject player;
 			Vector3 randomSpawnPosition = playerSpawnTransform.position + randomDisplacement(10);
-			Quaternion randomSpawnRotation = playerSpawnTransform.rotation;
-			player = (GameObject) Network.Instantiate(playerRocketPrefab, randomSpawnPosition, randomSpawnRotation, 0);
+			Quaternion spawnRotation = playerSpawnTransform.rotation;
+			player = (GameObject) Network.Instantiate(playerRocketPrefab, randomSpawnPosition, spawnRotation, 0);
 			
 			RocketStatus newStatus = new RocketStatus(10f, 10f);
 			newStatus.setType(RocketStatus.Type.LocalHuman);

@@ -8,8 +8,8 @@ public class WeaponParentTransformNetworkLinker : MonoBehaviour
 	{
 		var rootPoint = NetworkView.Find(rootID).transform;
 		Debug.Log("Got SyncMount for " + mountPath + " on object " + rootPoint.gameObject.name);
-		GameObject serverObject = GameObject.Find("GameController");
-		GameControllerBehaviour controller = serverObject.GetComponent<Behaviour>() as GameControllerBehaviour;
+		GameObject gameController = GameObject.Find("GameController");
+		GameControllerBehaviour controller = gameController.GetComponent<Behaviour>() as GameControllerBehaviour;
 		
 		controller.StartCoroutine(DoMount(mountPath, rootPoint, lPos, lEuler));
 	}

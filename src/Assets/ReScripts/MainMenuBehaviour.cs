@@ -253,7 +253,7 @@ public class MainMenuBehaviour : MonoBehaviour {
 			return new Vector2[0];
 		}
 		
-		int num = 0;
+		int startedTouchCount = 0;
 		
 		Vector2[] touchedPositions = new Vector2[Input.touchCount];
 		
@@ -261,12 +261,12 @@ public class MainMenuBehaviour : MonoBehaviour {
 			Touch touch = Input.GetTouch(i);
 			
 			if(touch.phase == TouchPhase.Began){
-				touchedPositions[num] = touch.position;
-				num++;
+				touchedPositions[startedTouchCount] = touch.position;
+				startedTouchCount++;
 			}
 		}
 		
-		Vector2[] startedTouchedPositions = new Vector2[num];
+		Vector2[] startedTouchedPositions = new Vector2[startedTouchCount];
 		
 		for(int i = 0; i < startedTouchedPositions.Length; i++) {
 			startedTouchedPositions[i] = touchedPositions[i];

@@ -11,9 +11,9 @@ public class RacingGameControllerBehaviour : GameControllerBehaviour
 		Rect pixelInset = new Rect(0, -198*MenuRenderer.screenResolutionYMultiplier, 2048*MenuRenderer.screenResolutionXMultiplier, 198*MenuRenderer.screenResolutionYMultiplier);
 		backgroundContainingGameGUI.GetComponent<GUITexture>().pixelInset = pixelInset;
 		
-		GameObject backButton = GameObject.Find("GUI texture: Restart");
+		GameObject restartRaceButton = GameObject.Find("GUI texture: Restart");
 		pixelInset = new Rect(0, -198*MenuRenderer.screenResolutionYMultiplier, 180*MenuRenderer.screenResolutionXMultiplier, 198*MenuRenderer.screenResolutionYMultiplier);
-		backButton.GetComponent<GUITexture>().pixelInset = pixelInset;
+		restartRaceButton.GetComponent<GUITexture>().pixelInset = pixelInset;
 		
 		GameObject settingsButton = GameObject.Find("GUI texture: PauseSettings");
 		pixelInset = new Rect(-180*MenuRenderer.screenResolutionXMultiplier, -198*MenuRenderer.screenResolutionYMultiplier, 180*MenuRenderer.screenResolutionXMultiplier, 198*MenuRenderer.screenResolutionYMultiplier);

@@ -61,8 +61,8 @@ public class RocketFactory : MonoBehaviour
 		newPlayerRocketStatus.setType(RocketStatus.Type.LocalHuman);
 		
 		
-		PlayerRocketBehavior playerRocket1Behaviour = (PlayerRocketBehavior)playerRocket.GetComponents<MonoBehaviour>()[0];
-		playerRocket1Behaviour.rocketStatus = newPlayerRocketStatus;
+		PlayerRocketBehavior playerRocketBehaviour = (PlayerRocketBehavior)playerRocket.GetComponents<MonoBehaviour>()[0];
+		playerRocketBehaviour.rocketStatus = newPlayerRocketStatus;
 
 		setCameraToFollow(playerRocket.transform);
 	}

@@ -14,10 +14,10 @@ public class RotateCameraAccordingToAccelerometerBehaviour : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 	{
-		tiltTheShip();
+		tiltTheCamera();
 	}
 
-	private void tiltTheShip()
+	private void tiltTheCamera()
 	{
 		float tilt = playerInput.getModifiedRotationSpeedBasedOnDeviceAccelerometer();
 		tilt = playerInput.wantsToRotateLeft() ? -tilt : tilt;

@@ -12,17 +12,17 @@ public class GuiScaler : MonoBehaviour
         }
         if (guiText)
         {
-            Vector2 aVector2 = MenuRenderer.newVector2Scaled(guiText.pixelOffset.x, guiText.pixelOffset.y);
+            Vector2 scaledPixelOffset = MenuRenderer.newVector2Scaled(guiText.pixelOffset.x, guiText.pixelOffset.y);
             if (MenuRenderer.screenAspectIsMuchWiderThan3by2())
             {
-                aVector2 = MenuRenderer.newVector2Scaled(guiText.pixelOffset.x, guiText.pixelOffset.y - (200));
+                scaledPixelOffset = MenuRenderer.newVector2Scaled(guiText.pixelOffset.x, guiText.pixelOffset.y - (200));
             }
             else if (MenuRenderer.screenAspectIsNear3by2())
             {
-                aVector2 = MenuRenderer.newVector2Scaled(guiText.pixelOffset.x, guiText.pixelOffset.y - (90));
+                scaledPixelOffset = MenuRenderer.newVector2Scaled(guiText.pixelOffset.x, guiText.pixelOffset.y - (90));
             }
 
-            guiText.pixelOffset = aVector2;
+            guiText.pixelOffset = scaledPixelOffset;
                 
             guiText.fontSize = MenuRenderer.getInstance().calculateFontSize(guiText.fontSize);
 

@@ -127,7 +127,7 @@ public class TimeKeeper {
                 GlobalSettings.bestLapTimeOfLastFinishedRace = currentBestTime;
                 return;
             }
-            else // currentLap <= numberOfLapsInRace
+            else // currentLap <= numRaceLaps
             {
                 lapStartTime[currentLap-1] = nowTime;
             }

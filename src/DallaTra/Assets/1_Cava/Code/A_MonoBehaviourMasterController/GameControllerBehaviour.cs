@@ -97,8 +97,8 @@ public class GameControllerBehaviour : FindableGameObjectBehaviour<GameControlle
         GameObject showGoogleAdsBanner = GameObject.Find("ShowGoogleAdsBanner");
         if (showGoogleAdsBanner != null)
         {
-            var gcom = showGoogleAdsBanner.GetComponent<ShowGoogleAdsBanner>();
-            gcom.hide();
+            var banner = showGoogleAdsBanner.GetComponent<ShowGoogleAdsBanner>();
+            banner.hide();
         }
     }
 
@@ -258,10 +258,10 @@ public class GameControllerBehaviour : FindableGameObjectBehaviour<GameControlle
 
         if (timeKeeper != null) return timeKeeper;
 
-        GameObject maali = GameObject.Find("Maalilippu");
-        FinishLineBehaviour mali = (FinishLineBehaviour)maali.GetComponent<Behaviour>();
+        GameObject finishLine = GameObject.Find("Maalilippu");
+        FinishLineBehaviour finishLineBehaviour = (FinishLineBehaviour)finishLine.GetComponent<Behaviour>();
 
-        timeKeeper = mali.getTimeKeeper();
+        timeKeeper = finishLineBehaviour.getTimeKeeper();
         return timeKeeper;
     }
 

@@ -43,21 +43,21 @@ public class GameExitingBehaviour : MonoBehaviour
         doOnce = true;
         try
         {
-            GameObject interCom = GameObject.Find("ShowGoogleAdsInterstitial");
+            GameObject interstitialObject = GameObject.Find("ShowGoogleAdsInterstitial");
 
-            ShowGoogleAdsInterstitial cmop;
-            if (interCom != null)
+            ShowGoogleAdsInterstitial interstitialShower;
+            if (interstitialObject != null)
             {
-                cmop = base.gameObject.GetComponent<ShowGoogleAdsInterstitial>();
+                interstitialShower = base.gameObject.GetComponent<ShowGoogleAdsInterstitial>();
             }
             else
             {
 
                 Debug.Log("adding interstitial shower to this");
                 base.gameObject.AddComponent<ShowGoogleAdsInterstitial>();
-                cmop = base.gameObject.GetComponent<ShowGoogleAdsInterstitial>();
+                interstitialShower = base.gameObject.GetComponent<ShowGoogleAdsInterstitial>();
             }
-            cmop.showInterstitialNowAndThen(delegate() 
+            interstitialShower.showInterstitialNowAndThen(delegate() 
             {
                 Application.Quit();
                 return;
