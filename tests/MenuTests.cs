@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 1, 2, 3 and 14: splash, main menu, settings and first-install selections, back key.
+// The splash, the main menu, settings and first-install selections, the back key.
 public class MenuTests : GameTest
 {
     [Fact]

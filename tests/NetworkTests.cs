@@ -8,7 +8,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Job 11 and the networking rules: the test's own engine is a client; the server (and another client) are host
+// The network duel and the networking rules: the test's own engine is a client; the server (and another client) are host
 // processes started here, fed commands and read by their screens.
 public class NetworkTests : GameTest
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 4, 5, 6, 7 and 16: the race, pause and restart, crashes, the race-ended screen and the track extras.
+// The race, pause and restart, crashes, the race-ended screen and the track extras.
 public class RaceTests : GameTest
 {
     private static GameObject rocket() { return GameObject.FindGameObjectWithTag("Player"); }

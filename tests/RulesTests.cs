@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The rules the jobs rest on, through the game's own classes.
+// The rules that unlocks, times, laps and controls rest on, through the game's own classes.
 public class RulesTests : GameTest
 {
     [Fact]

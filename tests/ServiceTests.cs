@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 12, 13 and 15: leaderboards, ads and exit, music and sound.
+// Leaderboards, ads and exit, music and sound.
 public class ServiceTests : GameTest
 {
     // The race-ended screen of a race on the Oval with this best lap and rocket; its leaderboard button's output.

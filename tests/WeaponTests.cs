@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 8, 9 and 10: weapons, the AI opponent and the single player cave duel.
+// Weapons, the AI opponent and the single player cave duel.
 public class WeaponTests : GameTest
 {
     private static NetworkedAndShootingPlayerRocketBehaviour rocket()
