@@ -100,7 +100,7 @@ namespace UnityEngine
             for (int i = 0; i < frames && !quitRequested; i++) frame();
         }
 
-        public static void wait(float seconds) { run((int)Math.Ceiling(seconds / 0.02f - 1e-4)); }
+        public static void wait(float seconds) { run((int)Math.Ceiling(seconds / Time.fixedDeltaTime - 1e-4)); }
 
         public static void frame()
         {
@@ -390,7 +390,7 @@ namespace UnityEngine
         private static double levelLoadTime;
         public static float timeScale = 1f;
         public static float time { get { return (float)exactTime; } }
-        public static float deltaTime { get { return 0.02f * timeScale; } }
+        public static float deltaTime { get { return fixedDeltaTime * timeScale; } }
         public static float fixedDeltaTime { get { return 0.02f; } }
         public static int frameCount { get; private set; }
         public static float timeSinceLevelLoad { get { return (float)(exactTime - levelLoadTime); } }
