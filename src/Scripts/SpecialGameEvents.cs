@@ -55,10 +55,9 @@ public class SpecialGameEvents :MonoBehaviour {
 
 	private void doEvery32ndFrame() {
 		if (bestLapEverNotification && checkForUnlockedEvent) {
-			string mapBasedName = GlobalSettings.currentTrack;
 			AccessController accessController = (AccessController) AccessController.instance;
 			foreach (AccessController.Level level in accessController.levels) {
-				if (level.basedOnTimeOfLevel.Equals(mapBasedName)) {
+				if (level.basedOnTimeOfLevel.Equals(GlobalSettings.currentTrack)) {
 					if (accessController.isLocked(level.name) && level.timeLimit >= newLapTime) {
 						if (!alreadyNotifiedTrackUnlocked) {
 							eventNotificationSystem.notifyPlayer("Track unlocked");
